@@ -1,0 +1,70 @@
+using System.IO;
+using System.Reflection;
+
+namespace RENVEVIK.Reflection
+{
+    /// <summary>
+    /// Loads assembly and all assemblies it references from its directory.
+    /// Saves nothing to files. Loaded assemblies are file read only.
+    /// </summary>
+    public class InMemoryAssemblyLoader : AssemblyLoader
+    {
+
+        /// <summary>
+        /// Method to load assembly. This the main method for assembly loaders.
+        /// </summary>
+        /// <param name="assemblyLocation">Location of main assembly</param>
+        /// <returns>Loaded assembly</returns>
+        protected override Assembly LoadMainAssembly(string assemblyLocation)
+        {
+            Assembly loadedAssembly;
+
+            var assemblyContent = File.ReadAllBytes(assemblyLocation);
+
+            string symbolsFileName = GetSymbolsFileName(assemblyLocation);
+            if (File.Exists(symbolsFileName))
+            {
+                var symbolFileContent = File.ReadAllBytes(symbolsFileName);
+                loadedAssembly = Assembly.Load(assemblyContent, symbolFileContent);
+            }
+            else
+            {
+                loadedAssembly = Assembly.Load(assemblyContent);
+            }
+
+            LoadReferencedAssemblys(loadedAssembly);
+
+            return loadedAssembly;
+        }
+
+        private void LoadReferencedAssemblys(Assembly assembly)
+        {
+            AssemblyName[] referencedAssemblies = assembly.GetReferencedAssemblies();
+            foreach (AssemblyName assemblyName in referencedAssemblies)
+            {
+                LoadDependantAssembly(assemblyName.FullName, assembly);
+            }
+        }
+
+        /// <summary>
+        /// Default method to load deppendant assemblies
+        /// </summary>
+        /// <param name="name">Name of assembly</param>
+        /// <param name="requestingAssembly">Referencing assembly</param>
+        /// <returns>Loaded assembly</returns>
+        protected override Assembly LoadDependantAssembly(string name, Assembly requestingAssembly)
+        {
+            string referencingAssemblyName = name.Split(',')[0];
+            string referencingAssemblyFilename = Path.GetFileName(referencingAssemblyName);
+
+            string referencingAssemblyPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), referencingAssemblyFilename + ".dll");
+
+            if (File.Exists(referencingAssemblyPath))
+            {
+                return LoadMainAssembly(referencingAssemblyPath);
+            }
+
+            return null;
+        }
+    }
+}
