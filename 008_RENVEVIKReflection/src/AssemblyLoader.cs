@@ -54,6 +54,13 @@ namespace RENVEVIK.Reflection
         /// <returns>Loaded assembly</returns>
         protected virtual Assembly LoadDependantAssembly(string name, Assembly requestingAssembly)
         {
+            // The runtime raises the resolve event only for what it could not find by name, so a
+            // dependant lying beside the main assembly is loaded from there.
+            string besideMainAssembly = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(AssemblyToLoadLocation), new AssemblyName(name).Name + ".dll");
+            if (System.IO.File.Exists(besideMainAssembly))
+            {
+                return Assembly.LoadFile(besideMainAssembly);
+            }
             return Assembly.Load(name);
         }
 
