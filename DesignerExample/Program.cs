@@ -1,10 +1,22 @@
 using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.ServiceModel.Description;
 using System.Xml.Schema;
 using Microsoft.Practices.ServiceFactory.ServiceContracts;
 using Microsoft.VisualStudio.Modeling;
+using Microsoft.VisualStudio.Modeling.Diagrams;
+using Microsoft.VisualStudio.Modeling.Diagrams.ExtensionEnablement;
+using Microsoft.VisualStudio.Modeling.ExtensionEnablement;
+using Microsoft.VisualStudio.Modeling.Integration;
+using Microsoft.VisualStudio.Settings;
+using Microsoft.VisualStudio.Shell.Interop;
+using RENVEVIK.ServiceFactory.ImportFromAssembly;
 using VelriMex.ServiceFactory.ImportWsdl;
 using WsdlDescription = System.Web.Services.Description.ServiceDescription;
 
@@ -12,12 +24,25 @@ namespace DesignerExample
 {
     /// <summary>
     /// Does the modeling designer's part around this project's designer steps:
-    /// DesignerExample import-wsdl FILE
+    /// DesignerExample import-wsdl FILE | import-assembly CONTRACT...
     /// </summary>
     public static class Program
     {
+        [STAThread]
         public static int Main(string[] args)
         {
+            if (args.Length > 1 && args[0] == "import-assembly")
+            {
+                string settingsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DesignerExample.settings.xml");
+                Store store = CreateModelStore(CreateDesignerServices(settingsFile), args.Skip(1).ToArray());
+                ICommandExtension command = ComposeCommand(new SelectionContext { CurrentStore = store, DiagramClientView = new DiagramClientView(new Diagram()) });
+                MenuCommand menuCommand = new MenuCommand();
+                command.QueryStatus(menuCommand);
+                Console.WriteLine(command.Text + ": Visible=" + menuCommand.Visible + " Enabled=" + menuCommand.Enabled);
+                command.Execute(menuCommand);
+                PrintModel(store);
+                return 0;
+            }
             if (args.Length == 2 && args[0] == "import-wsdl")
             {
                 Store store = CreateModelStore(null);
@@ -25,20 +50,102 @@ namespace DesignerExample
                 PrintModel(store);
                 return 0;
             }
-            Console.Error.WriteLine("usage: DesignerExample import-wsdl FILE");
+            Console.Error.WriteLine("usage: DesignerExample import-wsdl FILE | import-assembly CONTRACT...");
             return 2;
         }
 
-        /// <summary>A store holding an empty service contract model.</summary>
-        public static Store CreateModelStore(IServiceProvider services)
+        /// <summary>A store holding a service contract model with the named service contracts.</summary>
+        public static Store CreateModelStore(IServiceProvider services, params string[] serviceContractNames)
         {
             Store store = new Store(services, typeof(ServiceContractModel));
             using (Transaction transaction = store.TransactionManager.BeginTransaction())
             {
-                store.ElementFactory.CreateElement(ServiceContractModel.DomainClassId);
+                ServiceContractModel model = (ServiceContractModel)store.ElementFactory.CreateElement(ServiceContractModel.DomainClassId);
+                foreach (string name in serviceContractNames)
+                {
+                    ServiceContract contract = (ServiceContract)store.ElementFactory.CreateElement(ServiceContract.DomainClassId);
+                    contract.Name = name;
+                    contract.Namespace = "http://example.org/services";
+                    model.ServiceContracts.Add(contract);
+                }
                 transaction.Commit();
             }
             return store;
+        }
+
+        /// <summary>The services that the designer's store hands out.</summary>
+        public static IServiceProvider CreateDesignerServices(string settingsFile)
+        {
+            return new Services
+            {
+                { typeof(SModelBus), new ModelBus() },
+                { typeof(SVsStatusbar), new ConsoleStatusbar() },
+                { typeof(WritableSettingsStore), new WritableSettingsStore(settingsFile) },
+                { typeof(DslDesignerCommand).Assembly.GetType("EnvDTE.ProjectItem"), ProjectItem.Create() }
+            };
+        }
+
+        private class Services : System.Collections.Generic.Dictionary<Type, object>, IServiceProvider
+        {
+            public object GetService(Type serviceType)
+            {
+                object service;
+                return TryGetValue(serviceType, out service) ? service : null;
+            }
+        }
+
+        /// <summary>Composes the designer's command extensions of part 009 as the designer does.</summary>
+        public static ICommandExtension ComposeCommand(IVsSelectionContext selectionContext)
+        {
+            CompositionContainer container = new CompositionContainer(new AssemblyCatalog(typeof(DslDesignerCommand).Assembly));
+            container.ComposeExportedValue(selectionContext);
+            return container.GetExportedValue<ICommandExtension>();
+        }
+
+        public class SelectionContext : IVsSelectionContext
+        {
+            public Store CurrentStore { get; set; }
+
+            public DiagramClientView DiagramClientView { get; set; }
+
+            public bool IsDiagramSelected()
+            {
+                return DiagramClientView != null;
+            }
+        }
+
+        public class MenuCommand : IMenuCommand
+        {
+            public bool Visible { get; set; }
+
+            public bool Enabled { get; set; }
+        }
+
+        /// <summary>
+        /// The model file's item in the designer's project. Part 009's EnvDTE interfaces are embedded
+        /// interop types that other assemblies cannot name, so the item and its project are proxies.
+        /// </summary>
+        public class ProjectItem : RealProxy
+        {
+            private static readonly Assembly Interop = typeof(DslDesignerCommand).Assembly;
+
+            public ProjectItem(string typeName) : base(Interop.GetType(typeName))
+            {
+            }
+
+            public static object Create()
+            {
+                return new ProjectItem("EnvDTE.ProjectItem").GetTransparentProxy();
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "get_ContainingProject"
+                    ? new ProjectItem("EnvDTE.Project").GetTransparentProxy()
+                    : "DesignerExample\\DesignerExample.csproj";
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
         }
 
         private static void ImportWsdl(Store store, string fileName)

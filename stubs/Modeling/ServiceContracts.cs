@@ -113,3 +113,24 @@ namespace Microsoft.Practices.ServiceFactory.ServiceContracts
         public string Element { get { return GetValue<string>("Element"); } set { SetValue("Element", value); } }
     }
 }
+
+namespace Microsoft.Practices.ServiceFactory.ServiceContracts
+{
+    using Microsoft.VisualStudio.Modeling.Integration;
+
+    /// <summary>A message part whose type is a data contract of a data contract model.</summary>
+    public class DataContractMessagePart : MessagePart
+    {
+        public static readonly Guid DomainClassId = new Guid("6f0b1b37-3c1a-4d53-9b39-1c3b0d6b1a09");
+
+        public ModelBusReference Type { get { return GetValue<ModelBusReference>("Type"); } set { SetValue("Type", value); } }
+    }
+
+    /// <summary>A fault whose type is a fault contract of a data contract model.</summary>
+    public class DataContractFault : Fault
+    {
+        public static readonly Guid DomainClassId = new Guid("6f0b1b37-3c1a-4d53-9b39-1c3b0d6b1a0a");
+
+        public ModelBusReference Type { get { return GetValue<ModelBusReference>("Type"); } set { SetValue("Type", value); } }
+    }
+}

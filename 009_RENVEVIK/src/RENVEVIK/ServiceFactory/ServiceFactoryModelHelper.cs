@@ -5,7 +5,6 @@ using Microsoft.Practices.ServiceFactory.ServiceContracts;
 using Microsoft.VisualStudio.Modeling;
 using Microsoft.VisualStudio.Modeling.Integration;
 using Microsoft.Practices.ServiceFactory.DataContracts;
-using Microsoft.VisualStudio.Modeling.Validation;
 using Microsoft.Practices.ServiceFactory.DataContracts.ModelBusAdapters;
 using Microsoft.Practices.Modeling.ExtensionProvider.Helpers;
 using Microsoft.VisualStudio.Modeling.Diagrams;

@@ -73,12 +73,12 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
                                                                                       });
                                     if (import.ErrorMessages.Count() > 0)
                                     {
-                                        _vsStatus.ShowMessage(Resources.Status_FinishedWithErrors);
+                                        _vsStatus.ShowMessage(String.Format(Resources.Status_FinishedWithErrors, import.ErrorMessages.Count()));
                                         ShowMessages(import.ErrorMessages);
                                     }
                                     else
                                     {
-                                        _vsStatus.ShowMessage(Resources.Status_FinishedSuccessfully);
+                                        _vsStatus.ShowMessage(String.Format(Resources.Status_FinishedSuccessfully, import.CreatedCount, import.UpdatedCount, import.ImportedCount));
                                     }
                                     if (dialog.AutoLayout)
                                     {
