@@ -906,7 +906,7 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
                 if (nameProperty != null)
                     return (string)nameProperty.GetValue(Value, null);
                 else
-                    throw new InvalidDataException(String.Format(Resources.Exception_PropertyNotFound, "Name", typeof(T).FullName));
+                    throw new InvalidDataException(String.Format(Resources.Exception_PropertyNotFound, typeof(T).FullName, "Name"));
             }
             #endregion
         }
