@@ -150,6 +150,24 @@ namespace DesignerExample
 
         private static void ImportWsdl(Store store, string fileName)
         {
+            WsdlImporter importer;
+            ServiceContractModelGenerator generator = CreateGenerator(store, fileName, out importer);
+            generator.ModelCanceling += (sender, e) =>
+            {
+                Console.WriteLine(e.Message);
+                Console.Write("Go on? (y/n) ");
+                e.Cancel = Console.ReadLine() != "y";
+            };
+            generator.ModelUpdated += (sender, e) => Console.WriteLine("Updated: " + e.Data);
+            generator.Generate(importer);
+        }
+
+        /// <summary>
+        /// Reads the WSDL file and its inline schemas, each with the file as its source, into a
+        /// WSDL importer and a generator for the store, as the designer's WSDL import step does.
+        /// </summary>
+        public static ServiceContractModelGenerator CreateGenerator(Store store, string fileName, out WsdlImporter importer)
+        {
             WsdlDescription description = WsdlDescription.Read(fileName, true);
             MetadataSet metadata = new MetadataSet();
             metadata.MetadataSections.Add(MetadataSection.CreateFromServiceDescription(description));
@@ -160,15 +178,8 @@ namespace DesignerExample
                 schemas.Add(schema);
                 metadata.MetadataSections.Add(MetadataSection.CreateFromSchema(schema));
             }
-            ServiceContractModelGenerator generator = new ServiceContractModelGenerator(store, schemas);
-            generator.ModelCanceling += (sender, e) =>
-            {
-                Console.WriteLine(e.Message);
-                Console.Write("Go on? (y/n) ");
-                e.Cancel = Console.ReadLine() != "y";
-            };
-            generator.ModelUpdated += (sender, e) => Console.WriteLine("Updated: " + e.Data);
-            generator.Generate(new WsdlImporter(metadata));
+            importer = new WsdlImporter(metadata);
+            return new ServiceContractModelGenerator(store, schemas);
         }
 
         public static void PrintModel(Store store)

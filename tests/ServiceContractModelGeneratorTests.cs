@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel.Description;
-using System.Xml.Schema;
 using Microsoft.Practices.ServiceFactory.ServiceContracts;
 using Microsoft.VisualStudio.Modeling;
 using VelriMex.ServiceFactory.ImportWsdl;
 using Xunit;
-using WsdlDescription = System.Web.Services.Description.ServiceDescription;
 
 namespace Tests
 {
@@ -24,21 +22,12 @@ namespace Tests
             for (int i = 0; i < replacements.Length; i += 2) wsdl = wsdl.Replace(replacements[i], replacements[i + 1]);
             string fileName = Path.GetTempFileName();
             File.WriteAllText(fileName, wsdl);
-            WsdlDescription description = WsdlDescription.Read(fileName);
-            MetadataSet metadata = new MetadataSet();
-            metadata.MetadataSections.Add(MetadataSection.CreateFromServiceDescription(description));
-            XmlSchemaSet schemas = new XmlSchemaSet();
-            foreach (XmlSchema schema in description.Types.Schemas)
-            {
-                schema.SourceUri = fileName;
-                schemas.Add(schema);
-                metadata.MetadataSections.Add(MetadataSection.CreateFromSchema(schema));
-            }
             Store store = DesignerExample.Program.CreateModelStore(null);
-            var generator = new ServiceContractModelGenerator(store, schemas);
+            WsdlImporter importer;
+            ServiceContractModelGenerator generator = DesignerExample.Program.CreateGenerator(store, fileName, out importer);
             generator.ModelUpdated += (s, e) => updated.Add(e.Data);
             generator.ModelCanceling += (s, e) => { cancelMessages.Add(e.Message); e.Cancel = cancel; };
-            generator.Generate(new WsdlImporter(metadata));
+            generator.Generate(importer);
             return store;
         }
 
