@@ -61,7 +61,7 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
                 }
                 if (_loader == null)
                 {
-                    _loader = new FileCopyAssemblyLoader { WorkingDirectoryRoot = string.Format(Resources.Const_TempDirectory, Path.GetTempPath()) };
+                    _loader = CreateLoader();
                 }
                 Type type = _loader.LoadAssembly(assemblyFileName).GetType(typeName);
                 if (type == null)
@@ -109,7 +109,7 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
         /// </summary>
         public static IEnumerable<Type> GetDataTypesToImportFrom(string assemblyFilePath, Func<Type, bool> typeSelector)
         {
-            using (FileCopyAssemblyLoader loader = new FileCopyAssemblyLoader { WorkingDirectoryRoot = string.Format(Resources.Const_TempDirectory, Path.GetTempPath()) })
+            using (FileCopyAssemblyLoader loader = CreateLoader())
             {
                 return loader.LoadAssembly(assemblyFilePath).GetExportedTypes().Where(typeSelector).ToList();
             }
@@ -130,6 +130,11 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
                 _loader.Dispose();
                 _loader = null;
             }
+        }
+
+        private static FileCopyAssemblyLoader CreateLoader()
+        {
+            return new FileCopyAssemblyLoader { WorkingDirectoryRoot = string.Format(Resources.Const_TempDirectory, Path.GetTempPath()) };
         }
 
         /// <summary>
