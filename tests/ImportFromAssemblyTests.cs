@@ -42,7 +42,7 @@ namespace Tests
 
         public static Store CreateStore(params string[] contracts)
         {
-            return DesignerExample.Program.CreateModelStore(DesignerExample.Program.CreateDesignerServices(Path.GetTempFileName() + ".xml"), contracts);
+            return DesignerExample.Program.CreateModelStore(DesignerExample.Program.CreateDesignerServices(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "settings.xml")), contracts);
         }
 
         private ImportFromAssembly Import(Store store, ImportFromAssembyOptions options, string typeName = "Tests.IOrderService", string contract = "OrderService")

@@ -168,6 +168,7 @@ namespace Microsoft.VisualStudio.Settings
                 root.Add(property);
             }
             property.SetAttributeValue("value", value);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
             root.Save(fileName);
         }
 
