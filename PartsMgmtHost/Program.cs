@@ -21,12 +21,8 @@ namespace PartsMgmtHost
             string address = args.Length > 0 ? args[0] : "http://localhost:8731/PartsMgmtService";
             Trace.Listeners.Add(new ConsoleTraceListener());
             Trace.AutoFlush = true;
-            using (ServiceHost host = new ServiceHost(typeof(PartsMgmtService), new Uri(address)))
+            using (ServiceHost host = CreateHost(address))
             {
-                host.AddServiceEndpoint(typeof(IPartsMgmtServiceContract), new BasicHttpBinding(), "");
-                host.Description.Behaviors.Add(new PolicyInjectionServiceBehavior());
-                foreach (OperationDescription operation in host.Description.Endpoints[0].Contract.Operations)
-                    operation.Behaviors.Add(new FaultOnUnreadableBody());
                 host.Open();
                 Console.WriteLine("PartsMgmtService listening on " + address);
                 // With its input closed (ReadLine gives null at once) the host keeps serving until stopped.
@@ -36,6 +32,17 @@ namespace PartsMgmtHost
                 }
                 host.Close();
             }
+        }
+
+        /// <summary>The service's host at the address, not yet opened.</summary>
+        public static ServiceHost CreateHost(string address)
+        {
+            ServiceHost host = new ServiceHost(typeof(PartsMgmtService), new Uri(address));
+            host.AddServiceEndpoint(typeof(IPartsMgmtServiceContract), new BasicHttpBinding(), "");
+            host.Description.Behaviors.Add(new PolicyInjectionServiceBehavior());
+            foreach (OperationDescription operation in host.Description.Endpoints[0].Contract.Operations)
+                operation.Behaviors.Add(new FaultOnUnreadableBody());
+            return host;
         }
 
         private class FaultOnUnreadableBody : IOperationBehavior

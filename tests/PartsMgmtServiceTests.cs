@@ -26,11 +26,9 @@ namespace Tests
             tcp.Start();
             string address = "http://localhost:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/PartsMgmtService";
             tcp.Stop();
-            var host = new ServiceHost(typeof(PartsMgmtService), new Uri(address));
+            ServiceHost host = PartsMgmtHost.Program.CreateHost(address);
             try
             {
-                host.AddServiceEndpoint(typeof(IPartsMgmtServiceContract), new BasicHttpBinding(), "");
-                host.Description.Behaviors.Add(new PolicyInjectionServiceBehavior());
                 host.Open();
                 var factory = new ChannelFactory<IPartsMgmtServiceContract>(new BasicHttpBinding(), address);
                 factory.CreateChannel().GetRequirementDemand(new DemandRequest { AircraftPart = new AircraftPart { Part = "Flap" }, Date = DateTime.Today });
