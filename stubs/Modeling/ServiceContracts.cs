@@ -3,6 +3,7 @@
 // with the properties this project sets and reads.
 using System;
 using Microsoft.VisualStudio.Modeling;
+using Microsoft.VisualStudio.Modeling.Integration;
 
 namespace Microsoft.Practices.ServiceFactory.ServiceContracts
 {
@@ -112,11 +113,6 @@ namespace Microsoft.Practices.ServiceFactory.ServiceContracts
 
         public string Element { get { return GetValue<string>("Element"); } set { SetValue("Element", value); } }
     }
-}
-
-namespace Microsoft.Practices.ServiceFactory.ServiceContracts
-{
-    using Microsoft.VisualStudio.Modeling.Integration;
 
     /// <summary>A message part whose type is a data contract of a data contract model.</summary>
     public class DataContractMessagePart : MessagePart
