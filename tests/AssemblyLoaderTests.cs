@@ -11,15 +11,20 @@ namespace Tests
 {
     public class AssemblyLoaderTests
     {
-        /// <summary>Compiles {name}Dep.dll and {name}Main.dll (whose class derives from the other) into a new folder.</summary>
-        private static string CompilePair(string name)
+        /// <summary>
+        /// Compiles {name}Dep.dll, {name}Mid.dll and {name}Main.dll into a new folder: Mid's class derives from Dep's,
+        /// Main's class derives from Dep's and has a field of Mid's, so Main references both.
+        /// </summary>
+        private static string CompileWithDependants(string name)
         {
             string folder = Path.Combine(Path.GetTempPath(), "loader-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string dep = Path.Combine(folder, name + "Dep.dll");
+            string mid = Path.Combine(folder, name + "Mid.dll");
             string main = Path.Combine(folder, name + "Main.dll");
             Compile(dep, "public class " + name + "Dep { }");
-            Compile(main, "public class " + name + "Main : " + name + "Dep { }", dep);
+            Compile(mid, "public class " + name + "Mid : " + name + "Dep { }", dep);
+            Compile(main, "public class " + name + "Main : " + name + "Dep { public " + name + "Mid Mid; }", dep, mid);
             return main;
         }
 
@@ -36,7 +41,7 @@ namespace Tests
         [InlineData("Memory")]
         public void LoaderResolvesTheDependantBesideTheAssembly(string kind)
         {
-            string main = CompilePair(kind);
+            string main = CompileWithDependants(kind);
             AssemblyLoader loader = kind == "Copy" ? new FileCopyAssemblyLoader() : kind == "Memory" ? new InMemoryAssemblyLoader() : new AssemblyLoader();
             using (loader)
             {
@@ -48,11 +53,36 @@ namespace Tests
                 else
                     Assert.Equal(Path.Combine(Path.GetDirectoryName(assembly.Location), kind + "Dep.dll"), baseType.Assembly.Location);
                 Assert.Equal(kind == "Copy", Path.GetDirectoryName(main) != Path.GetDirectoryName(kind == "Memory" ? main : assembly.Location));
+                // Main and Mid share one Dep.
+                Assert.Same(baseType, assembly.GetType(kind + "Main").GetField("Mid").FieldType.BaseType);
+                Assert.Single(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == kind + "Dep");
+            }
+        }
+
+        [Theory]
+        [InlineData("Default")]
+        [InlineData("Copy")]
+        public void LoaderLeavesAnAssemblyNotBesideTheMainOneToTheNextResolveHandler(string kind)
+        {
+            string main = CompileWithDependants("Next" + kind);
+            ResolveEventHandler next = (sender, e) => e.Name.StartsWith("Elsewhere") ? typeof(AssemblyLoaderTests).Assembly : null;
+            using (AssemblyLoader loader = kind == "Copy" ? new FileCopyAssemblyLoader() : new AssemblyLoader())
+            {
+                loader.LoadAssembly(main);
+                AppDomain.CurrentDomain.AssemblyResolve += next;
+                try
+                {
+                    Assert.Same(typeof(AssemblyLoaderTests).Assembly, Assembly.Load("Elsewhere"));
+                }
+                finally
+                {
+                    AppDomain.CurrentDomain.AssemblyResolve -= next;
+                }
             }
         }
 
         [Fact]
-        public void FileCopyLoaderDisposeDeletesOnlyOldTempFilesAndEmptyFolders()
+        public void FileCopyLoaderDisposeDeletesOnlyOldTempFilesAndFolders()
         {
             string root = Path.Combine(Path.GetTempPath(), "loader-root-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
@@ -62,6 +92,7 @@ namespace Tests
             File.WriteAllText(newFile, "");
             Directory.CreateDirectory(oldFolder);
             Directory.CreateDirectory(newFolder);
+            File.WriteAllText(Path.Combine(oldFolder, "copy.dll"), "");
             File.SetLastAccessTime(oldFile, DateTime.Now.AddDays(-3));
             Directory.SetLastAccessTime(oldFolder, DateTime.Now.AddDays(-3));
 

@@ -59,6 +59,15 @@ namespace Tests
         }
 
         [Fact]
+        public void WsdlOfPrimitivePartsOnlyIsImportedWithTheDataContractSerializer()
+        {
+            ServiceContractModel model = Model(Import(true, "<xsd:schema targetNamespace=\"urn:orders\" elementFormDefault=\"qualified\">", "<!--", "</xsd:schema>", "-->"));
+            Assert.Equal(SerializerType.DataContractSerializer, model.SerializerType);
+            Assert.Equal(new[] { "OrderService", "NotifyService" }, model.Services.Select(s => s.Name));
+            Assert.Equal(new[] { "text", "count" }, ((Message)model.ServiceContracts[1].Operations.Single().Request).MessageParts.Select(p => p.Name));
+        }
+
+        [Fact]
         public void FaultNamedWithFaultSuffixIsRetriedWithoutItAndAnUnresolvedOneIsSkipped()
         {
             ServiceContractModel model = Model(Import(true, "element=\"tns:OrderFault\"", "element=\"tns:OrderFaultFault\""));

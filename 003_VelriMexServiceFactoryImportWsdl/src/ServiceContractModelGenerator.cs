@@ -193,7 +193,7 @@ namespace VelriMex.ServiceFactory.ImportWsdl
                 // Building the element moniker removes the namespace usage,
                 // resulting in an exception when the element is unqualified.
                 // So we need to get the name of the fault after it has been resolved.
-                string name = NormalizeFaultName(descFault.Message.Name);
+                string name = descFault.Message.Name;
                 string ns = descFault.Message.Namespace;
 
                 // Sometimes the OperationFault refers to a message with
@@ -526,9 +526,10 @@ namespace VelriMex.ServiceFactory.ImportWsdl
             XmlSchemaTypeGenerator generator = new XmlSchemaTypeGenerator(false);
             try
             {
-                // A result of zero types returns false, and Generate then changes nothing.
+                // Zero types (primitive parts only) can be generated too.
                 // Exceptions other than InvalidDataContractException propagate.
-                return generator.GenerateTypes(importer).Count > 0;
+                generator.GenerateTypes(importer);
+                return true;
             }
             catch (InvalidDataContractException ex)
             {
@@ -538,7 +539,8 @@ namespace VelriMex.ServiceFactory.ImportWsdl
                     model.SerializerType = SerializerType.XmlSerializer;
                     generator = new XmlSchemaTypeGenerator(true);
                     // An exception from this second attempt is not caught.
-                    return generator.GenerateTypes(importer).Count > 0;
+                    generator.GenerateTypes(importer);
+                    return true;
                 }
                 return false;
             }

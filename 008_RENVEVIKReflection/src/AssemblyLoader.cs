@@ -61,7 +61,15 @@ namespace RENVEVIK.Reflection
             {
                 return Assembly.LoadFile(besideMainAssembly);
             }
-            return Assembly.Load(name);
+            try
+            {
+                return Assembly.Load(name);
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+                // Not found: left to the other resolvers.
+                return null;
+            }
         }
 
         /// <summary>

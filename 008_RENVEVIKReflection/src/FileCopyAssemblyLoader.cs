@@ -66,17 +66,24 @@ namespace RENVEVIK.Reflection
             string referencingAssemblyName = name.Split(',')[0];
             string referencingAssemblyFilename = Path.GetFileName(referencingAssemblyName);
 
+            // With no requesting assembly, the copy goes into the working directory of the main assembly.
+            string copyDirectory = requestingAssembly != null ? Path.GetDirectoryName(requestingAssembly.Location) : _workingDirectory;
             string referencingAssemblyPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), referencingAssemblyFilename + ".dll");
-            string referencingAssemblyCopyPath = Path.Combine(Path.GetDirectoryName(requestingAssembly.Location), referencingAssemblyFilename + ".dll");
+            string referencingAssemblyCopyPath = Path.Combine(copyDirectory, referencingAssemblyFilename + ".dll");
             if (!File.Exists(referencingAssemblyCopyPath))
             {
+                if (!File.Exists(referencingAssemblyPath))
+                {
+                    // Not beside the main assembly: left to the other resolvers.
+                    return null;
+                }
                 File.Copy(referencingAssemblyPath, referencingAssemblyCopyPath, true);
             }
 
             string referencingAssemblySymbolsPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), referencingAssemblyFilename + ".pdb");
             if (File.Exists(referencingAssemblySymbolsPath))
             {
-                string referencingAssemblySymbolsCopyPath = Path.Combine(Path.GetDirectoryName(requestingAssembly.Location), referencingAssemblyFilename + ".pdb");
+                string referencingAssemblySymbolsCopyPath = Path.Combine(copyDirectory, referencingAssemblyFilename + ".pdb");
                 if (!File.Exists(referencingAssemblySymbolsCopyPath))
                 {
                     File.Copy(referencingAssemblySymbolsPath, referencingAssemblySymbolsCopyPath, true);
@@ -102,7 +109,7 @@ namespace RENVEVIK.Reflection
         }
 
         /// <summary>
-        /// Method called on in baclground to delete old files and directories.
+        /// Method called on in baclground to delete old files and directories with their contents.
         /// Directory with files not deleted will not be deleted.
         /// Deleting may filter only on direcort with time later then
         /// period OldTempFilesPeriod.
@@ -135,11 +142,15 @@ namespace RENVEVIK.Reflection
             {
                 try
                 {
-                    Directory.Delete(oldDirectory);
+                    Directory.Delete(oldDirectory, true);
                 }
                 catch (IOException)
                 {
                     //Directory is inuse
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    //A file in it is loaded
                 }
             }
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 
@@ -9,6 +10,7 @@ namespace RENVEVIK.Reflection
     /// </summary>
     public class InMemoryAssemblyLoader : AssemblyLoader
     {
+        private readonly Dictionary<string, Assembly> _loadedAssemblies = new Dictionary<string, Assembly>();
 
         /// <summary>
         /// Method to load assembly. This the main method for assembly loaders.
@@ -32,6 +34,8 @@ namespace RENVEVIK.Reflection
                 loadedAssembly = Assembly.Load(assemblyContent);
             }
 
+            // Kept before its references are loaded, so each file is loaded once.
+            _loadedAssemblies[assemblyLocation] = loadedAssembly;
             LoadReferencedAssemblys(loadedAssembly);
 
             return loadedAssembly;
@@ -58,6 +62,12 @@ namespace RENVEVIK.Reflection
             string referencingAssemblyFilename = Path.GetFileName(referencingAssemblyName);
 
             string referencingAssemblyPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), referencingAssemblyFilename + ".dll");
+
+            Assembly loadedAssembly;
+            if (_loadedAssemblies.TryGetValue(referencingAssemblyPath, out loadedAssembly))
+            {
+                return loadedAssembly;
+            }
 
             if (File.Exists(referencingAssemblyPath))
             {
