@@ -94,7 +94,7 @@ namespace DesignerExample
             }
         }
 
-        /// <summary>Composes the designer's command extensions of part 009 as the designer does.</summary>
+        /// <summary>Composes the designer's command extensions of RENVEVIK.ImportFromAssembly as the designer does.</summary>
         public static ICommandExtension ComposeCommand(IVsSelectionContext selectionContext)
         {
             CompositionContainer container = new CompositionContainer(new AssemblyCatalog(typeof(DslDesignerCommand).Assembly));
@@ -122,7 +122,7 @@ namespace DesignerExample
         }
 
         /// <summary>
-        /// The model file's item in the designer's project. Part 009's EnvDTE interfaces are embedded
+        /// The model file's item in the designer's project. RENVEVIK.ImportFromAssembly's EnvDTE interfaces are embedded
         /// interop types that other assemblies cannot name, so the item and its project are proxies.
         /// </summary>
         public class ProjectItem : RealProxy
