@@ -63,34 +63,34 @@ namespace RENVEVIK.Reflection
         /// <returns>Loaded assembly</returns>
         protected override Assembly LoadDependantAssembly(string name, Assembly requestingAssembly)
         {
-            string referencingAssemblyName = name.Split(',')[0];
-            string referencingAssemblyFilename = Path.GetFileName(referencingAssemblyName);
+            string dependantAssemblyName = name.Split(',')[0];
+            string dependantAssemblyFilename = Path.GetFileName(dependantAssemblyName);
 
             // With no requesting assembly, the copy goes into the working directory of the main assembly.
             string copyDirectory = requestingAssembly != null ? Path.GetDirectoryName(requestingAssembly.Location) : _workingDirectory;
-            string referencingAssemblyPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), referencingAssemblyFilename + ".dll");
-            string referencingAssemblyCopyPath = Path.Combine(copyDirectory, referencingAssemblyFilename + ".dll");
-            if (!File.Exists(referencingAssemblyCopyPath))
+            string dependantAssemblyPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), dependantAssemblyFilename + ".dll");
+            string dependantAssemblyCopyPath = Path.Combine(copyDirectory, dependantAssemblyFilename + ".dll");
+            if (!File.Exists(dependantAssemblyCopyPath))
             {
-                if (!File.Exists(referencingAssemblyPath))
+                if (!File.Exists(dependantAssemblyPath))
                 {
                     // Not beside the main assembly: left to the other resolvers.
                     return null;
                 }
-                File.Copy(referencingAssemblyPath, referencingAssemblyCopyPath, true);
+                File.Copy(dependantAssemblyPath, dependantAssemblyCopyPath, true);
             }
 
-            string referencingAssemblySymbolsPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), referencingAssemblyFilename + ".pdb");
-            if (File.Exists(referencingAssemblySymbolsPath))
+            string dependantAssemblySymbolsPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), dependantAssemblyFilename + ".pdb");
+            if (File.Exists(dependantAssemblySymbolsPath))
             {
-                string referencingAssemblySymbolsCopyPath = Path.Combine(copyDirectory, referencingAssemblyFilename + ".pdb");
-                if (!File.Exists(referencingAssemblySymbolsCopyPath))
+                string dependantAssemblySymbolsCopyPath = Path.Combine(copyDirectory, dependantAssemblyFilename + ".pdb");
+                if (!File.Exists(dependantAssemblySymbolsCopyPath))
                 {
-                    File.Copy(referencingAssemblySymbolsPath, referencingAssemblySymbolsCopyPath, true);
+                    File.Copy(dependantAssemblySymbolsPath, dependantAssemblySymbolsCopyPath, true);
                 }
             }
 
-            return Assembly.LoadFile(referencingAssemblyCopyPath);
+            return Assembly.LoadFile(dependantAssemblyCopyPath);
         }
 
         /// <summary>

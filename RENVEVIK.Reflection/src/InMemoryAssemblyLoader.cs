@@ -58,20 +58,20 @@ namespace RENVEVIK.Reflection
         /// <returns>Loaded assembly</returns>
         protected override Assembly LoadDependantAssembly(string name, Assembly requestingAssembly)
         {
-            string referencingAssemblyName = name.Split(',')[0];
-            string referencingAssemblyFilename = Path.GetFileName(referencingAssemblyName);
+            string dependantAssemblyName = name.Split(',')[0];
+            string dependantAssemblyFilename = Path.GetFileName(dependantAssemblyName);
 
-            string referencingAssemblyPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), referencingAssemblyFilename + ".dll");
+            string dependantAssemblyPath = Path.Combine(Path.GetDirectoryName(AssemblyToLoadLocation), dependantAssemblyFilename + ".dll");
 
             Assembly loadedAssembly;
-            if (_loadedAssemblies.TryGetValue(referencingAssemblyPath, out loadedAssembly))
+            if (_loadedAssemblies.TryGetValue(dependantAssemblyPath, out loadedAssembly))
             {
                 return loadedAssembly;
             }
 
-            if (File.Exists(referencingAssemblyPath))
+            if (File.Exists(dependantAssemblyPath))
             {
-                return LoadMainAssembly(referencingAssemblyPath);
+                return LoadMainAssembly(dependantAssemblyPath);
             }
 
             return null;
