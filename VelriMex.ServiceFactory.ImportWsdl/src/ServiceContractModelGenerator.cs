@@ -232,8 +232,8 @@ namespace VelriMex.ServiceFactory.ImportWsdl
                 if (name == null)
                 {
                     Logger.Write(
-                        string.Format(System.Globalization.CultureInfo.CurrentCulture, 
-                        VelriMex.ServiceFactory.ImportWsdl.Properties.Resources.FaultElementNotResolved, descFault.Message.Name), 
+                        string.Format(CultureInfo.CurrentCulture, 
+                        Resources.FaultElementNotResolved, descFault.Message.Name), 
                         System.Diagnostics.TraceEventType.Warning);
                     continue;
                 }

@@ -64,8 +64,7 @@ namespace RENVEVIK.ServiceFactory
             IModelBus modelBus = store.GetService(typeof(SModelBus)) as IModelBus;
             using(ModelBusAdapterManager manager = modelBus.GetAdapterManager("Microsoft.Practices.ServiceFactory.DataContracts.DataContractDslAdapter"))
             {
-                ModelBusReference reference = manager.CreateReference(fileName);
-                return reference;
+                return manager.CreateReference(fileName);
             }
         }
 

@@ -411,7 +411,7 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
 
         #region Constructors
 
-        public UIImportOptions(Store serviceContractStore, global::RENVEVIK.ServiceFactory.ImportFromAssembly.ImportFromAssembly import)
+        public UIImportOptions(Store serviceContractStore, ImportFromAssembly import)
         {
             InitializeComponent();
             _serviceContractStore = serviceContractStore;
@@ -548,43 +548,43 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
         /// </summary>
         private void LoadSettings()
         {
-            string s;
-            if (_settingsHelper.TryGet<string>("AssemblyFileName", out s))
-                txtAssemblyFilePath.Text = s;
-            string s2;
-            if (_settingsHelper.TryGet<string>("DataContractsFileName", out s2))
-                txtDataContractsFileParth.Text = s2;
-            bool b1;
-            if (_settingsHelper.TryGet<bool>("OverwriteSettingsForExistingElements", out b1))
-                chkOverwriteSettingsForExistingElements.Checked = b1;
-            bool b2;
-            if (_settingsHelper.TryGet<bool>("RemoveInexistentOperations", out b2))
-                chkRemoveInexistentOperations.Checked = b2;
-            bool b3;
-            if (_settingsHelper.TryGet<bool>("RemoveUnreferencedMessages", out b3))
-                chkRemoveUnreferencedMessages.Checked = b3;
-            bool b4;
-            if (_settingsHelper.TryGet<bool>("SetReplyActionSameAsAction", out b4))
-                chkSetReplyActionSameAsAction.Checked = b4;
-            bool b5;
-            if (_settingsHelper.TryGet<bool>("SetIsOneWayDependingOnResponse", out b5))
-                chkSetIsOneWayDependingOnResponse.Checked = b5;
-            bool b6;
-            if (_settingsHelper.TryGet<bool>("SetIsWrappedDependingOnMessagePartCount", out b6))
-                chkSetIsWrappedDependingOnMessagePartCount.Checked = b6;
-            bool b7;
-            if (_settingsHelper.TryGet<bool>("TypeSelectorInterfacesOnly", out b7))
-                rbtTypeSelectorInterfacesOnly.Checked = b7;
-            bool b8;
-            if (_settingsHelper.TryGet<bool>("TypeSelectorAllTypes", out b8))
-                rbtTypeSelectorAllTypes.Checked = b8;
-            bool b9;
-            if (_settingsHelper.TryGet<bool>("AutoLayout", out b9))
-                chkAutoLayout.Checked = b9;
+            string assemblyFileName;
+            if (_settingsHelper.TryGet<string>("AssemblyFileName", out assemblyFileName))
+                txtAssemblyFilePath.Text = assemblyFileName;
+            string dataContractsFileName;
+            if (_settingsHelper.TryGet<string>("DataContractsFileName", out dataContractsFileName))
+                txtDataContractsFileParth.Text = dataContractsFileName;
+            bool overwriteSettingsForExistingElements;
+            if (_settingsHelper.TryGet<bool>("OverwriteSettingsForExistingElements", out overwriteSettingsForExistingElements))
+                chkOverwriteSettingsForExistingElements.Checked = overwriteSettingsForExistingElements;
+            bool removeInexistentOperations;
+            if (_settingsHelper.TryGet<bool>("RemoveInexistentOperations", out removeInexistentOperations))
+                chkRemoveInexistentOperations.Checked = removeInexistentOperations;
+            bool removeUnreferencedMessages;
+            if (_settingsHelper.TryGet<bool>("RemoveUnreferencedMessages", out removeUnreferencedMessages))
+                chkRemoveUnreferencedMessages.Checked = removeUnreferencedMessages;
+            bool setReplyActionSameAsAction;
+            if (_settingsHelper.TryGet<bool>("SetReplyActionSameAsAction", out setReplyActionSameAsAction))
+                chkSetReplyActionSameAsAction.Checked = setReplyActionSameAsAction;
+            bool setIsOneWayDependingOnResponse;
+            if (_settingsHelper.TryGet<bool>("SetIsOneWayDependingOnResponse", out setIsOneWayDependingOnResponse))
+                chkSetIsOneWayDependingOnResponse.Checked = setIsOneWayDependingOnResponse;
+            bool setIsWrappedDependingOnMessagePartCount;
+            if (_settingsHelper.TryGet<bool>("SetIsWrappedDependingOnMessagePartCount", out setIsWrappedDependingOnMessagePartCount))
+                chkSetIsWrappedDependingOnMessagePartCount.Checked = setIsWrappedDependingOnMessagePartCount;
+            bool typeSelectorInterfacesOnly;
+            if (_settingsHelper.TryGet<bool>("TypeSelectorInterfacesOnly", out typeSelectorInterfacesOnly))
+                rbtTypeSelectorInterfacesOnly.Checked = typeSelectorInterfacesOnly;
+            bool typeSelectorAllTypes;
+            if (_settingsHelper.TryGet<bool>("TypeSelectorAllTypes", out typeSelectorAllTypes))
+                rbtTypeSelectorAllTypes.Checked = typeSelectorAllTypes;
+            bool autoLayout;
+            if (_settingsHelper.TryGet<bool>("AutoLayout", out autoLayout))
+                chkAutoLayout.Checked = autoLayout;
 
-            bool b10;
-            if (_settingsHelper.TryGet<bool>("GenerateDummyRequestForMethodsWithoutParameters", out b10))
-                chkGenerateDummyRequestForMethodsWithoutParameters.Checked = b10;
+            bool generateDummyRequestForMethodsWithoutParameters;
+            if (_settingsHelper.TryGet<bool>("GenerateDummyRequestForMethodsWithoutParameters", out generateDummyRequestForMethodsWithoutParameters))
+                chkGenerateDummyRequestForMethodsWithoutParameters.Checked = generateDummyRequestForMethodsWithoutParameters;
 
         }
 
@@ -627,21 +627,19 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
 
         private void txtAssemblyFilePath_Validating(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            bool cancel = false;
             // Validating also fires when focus leaves the box as the form closes; the flag
             // prevents file reads and error boxes at that point. Each time focus leaves a
             // non-empty box, the dependent combo is rebuilt and its selection reset.
             if (!_formClosing)
                 if (!string.IsNullOrEmpty(txtAssemblyFilePath.Text))
-                    cancel = !ReadAssemblyData(txtAssemblyFilePath.Text);
+                    ReadAssemblyData(txtAssemblyFilePath.Text);
         }
 
         private void txtDataContractsFileParth_Validating(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            bool cancel = false;
             if (!_formClosing)
                 if (!string.IsNullOrEmpty(txtDataContractsFileParth.Text))
-                    cancel = !ReadDataContractsData(txtDataContractsFileParth.Text);
+                    ReadDataContractsData(txtDataContractsFileParth.Text);
         }
 
         private void UIImportOptions_FormClosing(object sender, FormClosingEventArgs e)
@@ -860,7 +858,7 @@ namespace RENVEVIK.ServiceFactory.ImportFromAssembly
         /// Interfaces only keeps types where IsInterface is true; otherwise every exported type
         /// passes.
         /// </summary>
-        public Func<Type, bool> TypeSelectorMethod { get { return TypeSelectorInterfacesOnly ? (Func<Type, bool>)(myType => myType.IsInterface) : (Func<Type, bool>)(myType => true); } }
+        public Func<Type, bool> TypeSelectorMethod { get { return TypeSelectorInterfacesOnly ? (Func<Type, bool>)(myType => myType.IsInterface) : myType => true; } }
         /// <summary>
         /// Null while the placeholder is selected.
         /// </summary>
